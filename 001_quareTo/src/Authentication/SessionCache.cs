@@ -1,0 +1,7 @@
+namespace quareTo.Authentication
+{
+    public static class SessionCache
+    {
+        public static bool PopupShown = false;
+    }
+}

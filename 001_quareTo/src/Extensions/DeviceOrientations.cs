@@ -1,0 +1,9 @@
+namespace quareTo.Extensions
+{
+    public enum DeviceOrientations
+    {
+        Undefined,
+        Landscape,
+        Portrait
+    }
+}

@@ -1,0 +1,7 @@
+namespace quareTo.Extensions
+{
+    public interface ICleanup
+    {
+        void Cleanup();
+    }
+}

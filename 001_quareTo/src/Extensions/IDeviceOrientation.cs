@@ -1,0 +1,7 @@
+namespace quareTo.Extensions
+{
+    public interface IDeviceOrientation
+    {
+        DeviceOrientations GetOrientation();
+    }
+}

@@ -1,0 +1,7 @@
+namespace quareTo.Extensions
+{
+    public interface IDownloadHandler
+    {
+        void Download(string url, string filename, string mimetype);
+    }
+}
