@@ -1,5 +1,5 @@
 using quareTo.Classes.Util;
-using pelviLix.Encryption;
+using PelviLix.Encryption;
 using Microsoft.IdentityModel.Logging;
 using Microsoft.IdentityModel.Tokens;
 using System;
