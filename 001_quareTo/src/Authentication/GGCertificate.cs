@@ -8,8 +8,9 @@ namespace quareTo.Authentication
 {
     public static class GGCertificate
     {
-        private static readonly string CERT_LIVE_URL = "https://e-albania.gov.al/FPSTS/FederationMetadata/2007-06/FederationMetadata.xml";
-        private static readonly string CERT_TEST_URL = "https://test.e-albania.gov.al/FPSTS/FederationMetadata/2007-06/FederationMetadata.xml";
+        private static readonly string SERVER = Environment.GetEnvironmentVariable("QUARETO_SERVER");
+        private static readonly string CERT_LIVE_URL = (SERVER ?? "https://e-albania.gov.al") + "/FPSTS/FederationMetadata/2007-06/FederationMetadata.xml";
+        private static readonly string CERT_TEST_URL = (SERVER ?? "https://test.e-albania.gov.al") + "/FPSTS/FederationMetadata/2007-06/FederationMetadata.xml";
 
         public static async Task<X509Certificate2> LiveAsync()
         {

@@ -1,5 +1,3 @@
-using quareTo.Classes.Util;
-using PelviLix.Encryption;
 using Microsoft.IdentityModel.Logging;
 using Microsoft.IdentityModel.Tokens;
 using System;
@@ -75,7 +73,7 @@ namespace quareTo.Authentication
 
         private void ValidateJwtToken(Token token, TokenValidationParameters tokenValidationParameters)
         {
-            var tokenHandler = new JwtSecurityTokenHandler();
+            var tokenHandler = new JwtSecurityTokenHandler { MapInboundClaims = false };
             ClaimsPrincipal cp = tokenHandler.ValidateToken(token.Value, tokenValidationParameters, out SecurityToken validatedToken);
             if (validatedToken != null)
             {

@@ -12,6 +12,117 @@ namespace quareTo.Droid {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7f070000
+			public const int icon = 2131165184;
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Id {
+			
+			// aapt resource value: 0x7f090000
+			public const int fingerprint_icon = 2131296256;
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f0c0000
+			public const int Tabbar = 2131492864;
+			
+			// aapt resource value: 0x7f0c0001
+			public const int Toolbar = 2131492865;
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
+		public partial class String {
+			
+			// aapt resource value: 0x7f0e0000
+			public const int ApplicationName = 2131623936;
+			
+			// aapt resource value: 0x7f0e0001
+			public const int DownloadCompleted = 2131623937;
+			
+			// aapt resource value: 0x7f0e0002
+			public const int DownloadCouldNotBeCompleted = 2131623938;
+			
+			// aapt resource value: 0x7f0e0004
+			public const int DownloadStarted = 2131623940;
+			
+			static String() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private String() {
+			}
+		}
+		
+		public partial class Style {
+			
+			static Style() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style() {
+			}
+		}
+		
+		public partial class Styleable {
+			
+			private Styleable() {
+			}
+		}
+		
+		public partial class Xml {
+			
+			// aapt resource value: 0x7f110000
+			public const int image_share_filepaths = 2131820544;
+			
+			// aapt resource value: 0x7f110001
+			public const int standalone_badge = 2131820545;
+			
+			// aapt resource value: 0x7f110002
+			public const int standalone_badge_gravity_bottom_end = 2131820546;
+			
+			// aapt resource value: 0x7f110003
+			public const int standalone_badge_gravity_bottom_start = 2131820547;
+			
+			// aapt resource value: 0x7f110004
+			public const int standalone_badge_gravity_top_start = 2131820548;
+			
+			// aapt resource value: 0x7f110005
+			public const int standalone_badge_offset = 2131820549;
+			
+			// aapt resource value: 0x7f110006
+			public const int xamarin_essentials_fileprovider_file_paths = 2131820550;
+			
+			static Xml() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml() {
+			}
+		}
 	}
 }
 #pragma warning restore 1591

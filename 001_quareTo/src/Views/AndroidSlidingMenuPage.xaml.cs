@@ -58,7 +58,7 @@ namespace quareTo.Views
                 new MenuItemViewModel() { Label = "Shërbimet", Icon = "sherbime",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new ServicesCatalog(_appViewModel)), RequiresAuthentication = true },
                 new MenuItemViewModel() { Label = "Institucionet", Icon = "ealbania",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new InstituionMainPage()) },
                 new MenuItemViewModel() { Label = "Lajmet", Icon = "lajme",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new NewsMainPage()) },
-                new MenuItemViewModel() { Label = "e-Albania", Icon = "ealbania",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new eAlbaniaMainPage()) },
+                new MenuItemViewModel() { Label = "e-Albania", Icon = "ealbania",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new solvaVikMainPage()) },
                 new MenuItemViewModel() { Label = "Profili i përdoruesit", Icon = "profili",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new UserProfileMainPage(_appViewModel)), RequiresAuthentication = true },
                 new MenuItemViewModel() { Label = "Hapësira ime", Icon = "profili",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new MySpace(_appViewModel)), RequiresAuthentication = true },
                 new MenuItemViewModel() { Label = "Info të dobishme",   Icon = "info",   Action = () => MessagingCenter.Send<Page, Page>(this, "Menu", new UseFulInfo()) },

@@ -4,8 +4,6 @@ using quareTo.Services;
 using FFImageLoading.Forms;
 using System.Collections.Generic;
 using System.Linq;
-using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace quareTo.Views

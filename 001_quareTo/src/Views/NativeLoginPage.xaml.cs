@@ -1,8 +1,6 @@
 using quareTo.Authentication;
-using quareTo.Classes.Providers;
 using quareTo.Classes.Util;
 using quareTo.Extensions;
-using quareTo.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -4,7 +4,6 @@ using quareTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using quareTo.Classes.Util;
-using quareTo.ViewModels.Base;
 
 
 namespace quareTo.Views

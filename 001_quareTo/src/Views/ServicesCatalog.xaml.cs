@@ -14,7 +14,7 @@ namespace quareTo.Views
         private bool isRefreshedSearchResults;
         private System.Threading.CancellationTokenSource cts; 
 
-        public ServicesCatalog(AppViewModel appViewModel, Category selectedCategory, string searchText,
+        public ServicesCatalog(AppViewModel appViewModel, Category selectedCategory = null, string searchText = null,
             Institution selectedInstitution = null, bool? electronicServices = null)
         {
             InitializeComponent();

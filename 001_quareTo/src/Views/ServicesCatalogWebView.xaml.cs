@@ -1,14 +1,11 @@
 using quareTo.Classes.Rest.DataTransferObjects;
 using quareTo.ViewModels;
-using eAlbaniaandroid;
 using System;
 using System.Linq;
 using quareTo.Extensions;
 using quareTo.Services;
 using System.Net;
 using System.IO;
-using Rg.Plugins.Popup.Extensions;
-using quareTo.Classes.Exceptions;
 using System.Net.Http;
 using Xamarin.Forms;
 

@@ -1,6 +1,4 @@
 using quareTo.Services;
-using FFImageLoading;
-using FFImageLoading.Views;
 using System;
 using Xamarin.Forms;
 

@@ -1,6 +1,5 @@
 using quareTo.Authentication;
 using quareTo.Services;
-using quareTo.Validations;
 using quareTo.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using System;
 using quareTo.Classes.Util;
+using quareTo.Controls.CustomControls;
 using quareTo.Extensions;
 using quareTo.Services;
 using quareTo.ViewModels;
@@ -24,7 +25,7 @@ namespace quareTo.Views
 		/// Created once by initWebView and kept for the page's lifetime; Cleanup and
 		/// OnBackButtonPressed assume it is non-null.
 		/// </summary>
-		AvatarWebView webView;
+		WebViewAvatar webView;
 
 		public VirtualAssistentAvatar(AppViewModel appViewModel)
 		{
@@ -128,7 +129,7 @@ namespace quareTo.Views
 			// Guard so repeated calls never add a second web view or double the event handlers.
 			if (webView != null) { return; };
 
-			webView = new AvatarWebView();
+			webView = new WebViewAvatar();
 
 			webView.Navigating += WebView_Navigating;
 			webView.Navigated += WebView_Navigated;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using quareTo.Classes.Rest.DataTransferObjects;
-using Plugin.CurrentActivity;
-using Plugin.Fingerprint;
 
 namespace quareTo.Classes.Util
 {

@@ -5,6 +5,8 @@ using Android.Content.PM;
 using quareTo.Extensions;
 using static Android.OS.Build;
 
+[assembly: Xamarin.Forms.Dependency(typeof(quareTo.Droid.Dependencies.AndroidAppInfo))]
+
 namespace quareTo.Droid.Dependencies
 {
     public class AndroidAppInfo : IAppInfo

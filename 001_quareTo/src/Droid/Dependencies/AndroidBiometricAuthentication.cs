@@ -11,6 +11,8 @@ using quareTo.Services;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 
+[assembly: Xamarin.Forms.Dependency(typeof(quareTo.Droid.Dependencies.AndroidBiometricAuthentication))]
+
 namespace quareTo.Droid.Dependencies
 {
     /// <summary>

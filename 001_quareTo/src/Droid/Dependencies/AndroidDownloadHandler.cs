@@ -10,6 +10,8 @@ using quareTo.Extensions;
 using Environment = Android.OS.Environment;
 using Path = System.IO.Path;
 
+[assembly: Xamarin.Forms.Dependency(typeof(quareTo.Droid.Dependencies.AndroidDownloadHandler))]
+
 namespace quareTo.Droid.Dependencies
 {
     public class AndroidDownloadHandler : IDownloadHandler

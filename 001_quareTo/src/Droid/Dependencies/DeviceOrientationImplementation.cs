@@ -5,6 +5,8 @@ using Android.Runtime;
 using Android.Views;
 using quareTo.Extensions;
 
+[assembly: Xamarin.Forms.Dependency(typeof(quareTo.Droid.Dependencies.DeviceOrientationImplementation))]
+
 namespace quareTo.Droid.Dependencies
 {
     public class DeviceOrientationImplementation : IDeviceOrientation

@@ -2,6 +2,8 @@ using quareTo.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(quareTo.Droid.Dependencies.RendererGetter))]
+
 namespace quareTo.Droid.Dependencies
 {
     public class RendererGetter : IRendererGetter

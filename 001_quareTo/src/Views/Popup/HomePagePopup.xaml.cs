@@ -1,9 +1,6 @@
 using System;
 using Xamarin.Forms;
-using Rg.Plugins.Popup.Animations;
 using quareTo.Classes.Util;
-using Rg.Plugins.Popup.Interfaces.Animations;
-using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
 using quareTo.Extensions;
 

@@ -16,7 +16,7 @@ namespace quareTo.Classes.Rest.GGAuthAPI
 {
     public static class GGAuthClient
     {
-        public static readonly string BASE_URL = "https://portal.example/GGAuthAPI/api/Authenticate";
+        public static readonly string BASE_URL = (Environment.GetEnvironmentVariable("QUARETO_SERVER") ?? "https://portal.example") + "/GGAuthAPI/api/Authenticate";
 
         private static readonly int HTTP_CLIENT_BUFFER_SIZE = 1024 * 1024 * 2; // 2 MBs
         private static readonly TimeSpan HTTP_CLIENT_TIMEOUT_SECONDS = TimeSpan.FromSeconds(60);
