@@ -1,5 +1,5 @@
 // Stand-in for CarouselView.FormsPlugin: a carousel of views (ItemsSource) showing one at a time, the
-// one at Position; a swipe moves to the next and raises PositionSelected.
+// one at Position; each item shown (the first one and each swipe) raises PositionSelected.
 using System;
 using System.Collections;
 using System.Linq;
@@ -50,11 +50,16 @@ namespace CarouselView.FormsPlugin.Abstractions
             if (!IsSwipeEnabled || ItemsSource == null || next < 0 || next >= ItemsSource.GetCount())
                 return false;
             Position = next;
-            PositionSelected?.Invoke(this, new PositionSelectedEventArgs { NewValue = next });
             return true;
         }
 
-        void Show() => Content = ItemsSource?.Cast<object>().ElementAtOrDefault(Position) as View;
+        /// <summary>Each item that comes into view, the first one included, is reported as selected.</summary>
+        void Show()
+        {
+            Content = ItemsSource?.Cast<object>().ElementAtOrDefault(Position) as View;
+            if (Content != null)
+                PositionSelected?.Invoke(this, new PositionSelectedEventArgs { NewValue = Position });
+        }
     }
 }
 

@@ -84,6 +84,7 @@ namespace Android.Runtime
             strings = null;
             queue = new BlockingCollection<Action>();
             pending = busy = timers = 0;
+            hostWorkers = Enumerable.Range(0, 10).Min(i => { Thread.Sleep(10); return PoolThreadsAtWork(); });
             var q = queue;
             main = new Thread(() => Loop(q)) { IsBackground = true, Name = "main" };
             main.Start();
@@ -147,7 +148,7 @@ namespace Android.Runtime
             var quiet = Stopwatch.StartNew();
             while (watch.Elapsed < timeout)
             {
-                if (pending > 0 || busy > 0 || timers > 0 || http.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0 || PoolThreadsAtWork() > 0)
+                if (pending > 0 || busy > 0 || timers > 0 || http.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0 || PoolThreadsAtWork() > hostWorkers)
                     quiet.Restart();
                 else if (quiet.ElapsedMilliseconds >= 200)
                     return true;
@@ -155,6 +156,9 @@ namespace Android.Runtime
             }
             return false;
         }
+
+        /// <summary>Pool threads the host process (a test runner, say) keeps at work before the app starts.</summary>
+        static int hostWorkers;
 
         /// <summary>Thread-pool threads running work (the app's tasks), the waiting caller's own thread left out.</summary>
         static int PoolThreadsAtWork()
