@@ -36,6 +36,8 @@ namespace quareTo.Launcher
         {
             settings ??= new DeviceSettings();
             Phone.Reset(dataFolder);
+            // A new process starts with no messaging subscribers (pages of an earlier device in this process keep theirs).
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             Phone.SdkInt = settings.SdkInt;
             Phone.Night = settings.Night;
             Phone.Rotation = settings.Landscape ? 1 : 0;

@@ -1,7 +1,7 @@
 // Stand-in for Android.Webkit: a web view that asks its WebViewClient before each navigation, GETs the
 // address (cookies kept by CookieManager, redirects followed as new navigations through the client) and
-// reports the page's start, end and errors to the client. No HTML is drawn or run; the page's title and
-// links are kept so the device can show them and follow them.
+// reports the page's start, end and errors to the client; about:blank is an empty page, as on a phone.
+// No HTML is drawn or run; the page's title and links are kept so the device can show them and follow them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -207,6 +207,15 @@ namespace Android.Webkit
             Started(url, newEntry, redirect);
             if (cts.IsCancellationRequested)
                 return;
+            if (url == "about:blank")
+            {
+                Phone.Post(() =>
+                {
+                    if (!cts.IsCancellationRequested)
+                        Show(url, "");
+                });
+                return;
+            }
             Phone.Track(async () =>
             {
                 try
