@@ -41,7 +41,7 @@ namespace quareTo.Views {
                 return;
             }
             
-            await Navigation.PushAsync(new Views.PrivacyPolicies(url));
+            await Navigation.PushAsync(new solvaVikMainPage(url));
             
         }
 

@@ -14,7 +14,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace quareTo.Droid.Renderers
 {
-    public class AvatarAndroidWebViewRenderer : WebViewRenderer
+    public class AvatarAndroidWebViewRenderer : CustomWebViewRenderer
     {
         public AvatarAndroidWebViewRenderer(Context context):base(context)
         {
