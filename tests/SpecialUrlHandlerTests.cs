@@ -26,20 +26,23 @@ namespace quareTo.Tests
         }
 
         [Fact]
-        public void APortalPageIsLeftToTheCallerAndEveryOtherLinkIsHandledOutsideTheApp()
+        public void PortalAndCustomSchemeLinksAreTakenAndAnyOtherLinkIsLeftToTheCaller()
         {
             TestPhone.StartServer();
             var device = TestPhone.Start();
+            device.Tap("Vazhdo i pa-identifikuar");
             bool Handle(string url) => device.Run(() => SpecialUrlHandler.HandleWebMobileLink(url));
 
-            Assert.False(Handle(Server + "/WebMobile/Services/TermsOfUse.aspx"));
+            Assert.False(Handle(Server + "/Info/Udhezime.aspx"));
+            Assert.True(Handle(Server + "/WebMobile/Services/TermsOfUse.aspx"));
             Assert.True(Handle(Server + "/FormsHub/DownloadForm.aspx?id=2"));
             Assert.True(Handle("al.solvavik.quareto://external?url=https%3A%2F%2Fportal.example%2Fligji"));
-            Assert.True(Handle("https://portal.example/ndihme"));
+            Assert.True(Handle("al.solvavik.quareto://service?code=SRV002"));
             device.WaitIdle();
 
-            Assert.Equal(new[] { "https://portal.example/ligji", "https://portal.example/ndihme" }, device.Browser);
+            Assert.Equal(new[] { Server + "/WebMobile/Services/TermsOfUse.aspx", "https://portal.example/ligji" }, device.Browser);
             Assert.Equal("dokument.pdf", Path.GetFileName(device.Downloads.Single()));
+            Assert.Equal(Server + "/WebMobile/Services/UseService.aspx?service_code=SRV002", device.WebAddress);
         }
     }
 }

@@ -117,23 +117,23 @@ namespace quareTo.Tests
         }
 
         [Fact]
-        public void InformationPagesOpenPortalLinksAsNewPagesOfTheirKindAndOthersInTheBrowser()
+        public void InformationPagesOpenOtherLinksAsNewPagesOfTheirKindAndLeavePortalLinksToTheHandler()
         {
             var device = Home();
             device.Menu();
             device.Tap("e-Albania");
             Assert.Equal(Web("Services/Home.aspx"), device.WebAddress);
 
-            device.Open(Web("Services/UseService.aspx?service_code=SRV001"));
+            device.Open(TestPhone.Server + "/Info/Udhezime.aspx");
             Assert.Equal(2, Stack(device).OfType<solvaVikMainPage>().Count());
-            Assert.Equal(Web("Services/UseService.aspx?service_code=SRV001"), device.WebAddress);
+            Assert.Equal(TestPhone.Server + "/Info/Udhezime.aspx", device.WebAddress);
 
             device.Back();
             device.Menu();
             device.Tap("Info të dobishme");
-            device.Open("https://portal.example/ndihme");
+            device.Open(Web("Services/TermsOfUse.aspx"));
             device.Open("al.solvavik.quareto://external?url=https%3A%2F%2Fportal.example%2Fligji");
-            Assert.Equal(new[] { "https://portal.example/ndihme", "https://portal.example/ligji" }, device.Browser);
+            Assert.Equal(new[] { Web("Services/TermsOfUse.aspx"), "https://portal.example/ligji" }, device.Browser);
             Assert.Single(Stack(device).OfType<UseFulInfo>());
             Assert.Equal(Web("Services/HelpfulInfo.aspx"), device.WebAddress);
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using quareTo.Classes.Util;
 using quareTo.Extensions;
+using quareTo.Views;
 using Xamarin.Forms;
 
 namespace quareTo.Services
@@ -29,9 +30,10 @@ namespace quareTo.Services
         }
 
         /// <summary>
-        /// Returns false for a page of the portal's web-mobile site, which the caller opens in the
-        /// app. Anything else is dealt with here: a download is handed to the platform, an external
-        /// link (direct or through the custom scheme) opens in the browser.
+        /// Takes a link into the portal's web-mobile site or through the app's custom scheme, which
+        /// opens no further page: a download is handed to the platform, a service link opens that
+        /// service, an external or web-mobile address opens in the browser. Returns false for any
+        /// other link, which the caller opens in a page of its own.
         /// </summary>
         public static bool HandleWebMobileLink(string url)
         {
@@ -40,6 +42,13 @@ namespace quareTo.Services
                 var query = new Uri(url).DecodeQueryString();
                 var fileName = query.Get("filename")?.Trim() ?? "dokument.pdf";
                 DependencyService.Get<IDownloadHandler>().Download(url, fileName, query.Get("mimetype") ?? "application/pdf");
+                return true;
+            }
+            if (StartsWith(url, Constants.getRedirectToService))
+            {
+                var app = (App)Application.Current;
+                var serviceCode = WebUtility.UrlDecode(url.Substring(Constants.getRedirectToService.Length));
+                app.MainPage.SendMessage<Page>("Navigation", new ServicesCatalogWebView(app.AppViewModel, serviceCode));
                 return true;
             }
             if (StartsWith(url, Constants.getRedirectToExternalUrl))
@@ -51,10 +60,10 @@ namespace quareTo.Services
                 .Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (webMobileLinks.Any(link => StartsWith(url, link)))
             {
-                return false;
+                Device.OpenUri(new Uri(url));
+                return true;
             }
-            Device.OpenUri(new Uri(url));
-            return true;
+            return false;
         }
 
         private static bool StartsWith(string url, string prefix)
