@@ -331,7 +331,7 @@ namespace Xamarin.Forms.Platform.Android
                 yield return p;
         }
 
-        /// <summary>A page's elements in visual order, list and table rows (cells) included; the pages it holds are left out.</summary>
+        /// <summary>A page's elements in visual order, list headers, rows (cells) and footers and table rows included; the pages it holds are left out.</summary>
         public static IEnumerable<Element> Walk(Element element, bool visibleOnly = true)
         {
             if (visibleOnly && element is VisualElement v && !v.IsVisible)
@@ -339,7 +339,7 @@ namespace Xamarin.Forms.Platform.Android
             yield return element;
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ListView list)
-                children = children.Concat(((ITemplatedItemsView<Cell>)list).TemplatedItems);
+                children = children.Append(list.HeaderElement).Concat(((ITemplatedItemsView<Cell>)list).TemplatedItems).Append(list.FooterElement).Where(c => c != null);
             if (element is TableView table)
                 children = children.Concat(table.Root.SelectMany(section => section));
             foreach (var child in children.Where(c => !(c is Page)).ToList())

@@ -193,8 +193,8 @@ namespace Android.Webkit
         {
             Title = Regex.Match(html, "<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups[1].Value.Trim();
             System.Uri.TryCreate(url, UriKind.Absolute, out var page);
-            Links = Regex.Matches(html, "href=[\"']([^\"']+)[\"']", RegexOptions.IgnoreCase)
-                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value))
+            Links = Regex.Matches(html, "href=(?:[\"']([^\"']+)[\"']|([^\\s\"'>]+))", RegexOptions.IgnoreCase)
+                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value + m.Groups[2].Value))
                 .Select(href => page != null && !Regex.IsMatch(href, "^[A-Za-z][A-Za-z0-9+.-]*:") && System.Uri.TryCreate(page, href, out var u) ? u.ToString() : href)
                 .ToList();
             client.OnPageFinished(this, url);
