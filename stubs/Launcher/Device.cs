@@ -132,9 +132,12 @@ namespace quareTo.Launcher
         public void Back() => Act(() =>
         {
             var activity = Phone.CurrentActivity;
-            if (activity is FormsAppCompatActivity && Platform.SendBackButtonPressed())
-                return;
-            activity?.OnBackPressed();
+            // An open menu drawer takes the back key first and closes, as Android's DrawerLayout does.
+            var menu = Platform.Pages.OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
+            if (menu != null && Platform.Popups.Count == 0)
+                menu.IsPresented = false;
+            else if (!(activity is FormsAppCompatActivity && Platform.SendBackButtonPressed()))
+                activity?.OnBackPressed();
         });
 
         public void Menu() => Act(() =>
@@ -279,7 +282,8 @@ namespace quareTo.Launcher
                 switch (e)
                 {
                     case Button b:
-                        foreach (var label in new[] { b.Text, Name(b) })
+                        // A button without text laid over a label (a transparent tap area) is known by that label.
+                        foreach (var label in new[] { b.Text, Name(b) }.Concat(string.IsNullOrEmpty(b.Text) ? Platform.Walk(b.Parent).OfType<Label>().Select(LabelText) : new string[0]))
                             yield return new Target { Label = label, Tap = ((IButtonController)b).SendClicked };
                         break;
                     case ImageButton ib:
