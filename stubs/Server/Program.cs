@@ -22,6 +22,8 @@ namespace Server
         const string Auth = "/GGAuthAPI/api/Authenticate";
         static readonly string[] Api = { "ApplicationSettings", "ServiceCategories", "Services", "Institutions", "News", "Newsletters" };
         static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        /// <summary>The signing certificate of the last server started (tests sign their own tokens with it).</summary>
+        public static X509Certificate2 SigningCertificate { get; private set; }
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mNkYAAAAAYAAjCB0C8AAAAASUVORK5CYII=");
 
         public static void Main(string[] args)
@@ -46,6 +48,7 @@ namespace Server
             var rsa = new GgEncryption();
             var cert = new CertificateRequest("CN=portal.example FPSTS Signing", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
                 .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            SigningCertificate = cert;
 
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.WebHost.UseUrls(url);
