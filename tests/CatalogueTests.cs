@@ -217,23 +217,29 @@ namespace quareTo.Tests
         }
 
         [Fact]
-        public void TheIosMainPageHasTenTabsAndAProfileItemWhileSignedIn()
+        public void TheIosMainPageHostsItsTabsInANavigationPageThatOpensNewslettersAndTheProfile()
         {
-            var device = Home();
-            var tabs = device.Run(() => new TabbedMainPage(((App)device.Application).AppViewModel));
+            TestPhone.StartServer();
+            var device = TestPhone.Start(settings: new DeviceSettings { RuntimePlatform = Xamarin.Forms.Device.iOS });
+            device.Tap("Vazhdo i pa-identifikuar");
+            var tabs = device.Run(() => (TabbedMainPage)((NavigationPage)device.Application.MainPage).RootPage);
             Assert.Equal(new[] { "Kryesore", "Shërbimet", "Institucionet", "Lajmet", "e-Albania", "Info të dobishme", "Ditari",
                 "Kushtet e përdorimit", "Politikat e privatësisë", "Rreth Aplikacionit" }, tabs.Children.Select(c => c.Title));
-            var profile = (ProfileToolbarItem)tabs.ToolbarItems.Single();
-            Assert.False(profile.IsEnabled);
+            device.Answer("Anulo");
 
+            device.Tap("Ditari");
+            device.Tap("Buletini i marsit");
+            Assert.IsType<NewsletterContentPage>(Top(device));
+            Assert.Equal("Buletini i marsit", Top(device).Title);
+            device.Back();
+            Assert.IsType<TabbedMainPage>(Top(device).Parent);
+
+            device.Tap("Kryesore");
             SignIn(device);
-            Assert.True(profile.IsEnabled);
-            Assert.Equal("ProfileVerified", ((FileImageSource)profile.IconImageSource).File);
-
-            device.Menu();
-            device.Tap("Dil");
-            Assert.False(profile.IsEnabled);
-            Assert.Null(profile.IconImageSource);
+            device.Tap("e-Albania");
+            device.Tap("ProfileVerified");
+            Assert.IsType<UserProfileMainPage>(Top(device));
+            Assert.Contains("NID | J12345678A", device.Screen());
         }
     }
 }

@@ -64,12 +64,12 @@ namespace quareTo
         }
 
         /// <summary>
-        /// The sliding-menu main page on Android, the tabbed one on iOS.
+        /// The sliding-menu main page on Android, the tabbed one in a navigation page on iOS.
         /// </summary>
         public void EnterAppMainPage()
         {
             MainPage = Device.RuntimePlatform == Device.iOS
-                ? (Page)new TabbedMainPage(AppViewModel)
+                ? (Page)new NavigationPage(new TabbedMainPage(AppViewModel))
                 : new MainPage(AppViewModel);
         }
     }

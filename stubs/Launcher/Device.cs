@@ -19,6 +19,8 @@ namespace quareTo.Launcher
     public class DeviceSettings
     {
         public int SdkInt { get; set; } = 29;
+        /// <summary>What Device.RuntimePlatform reports; the launcher keeps Android, a test may set iOS.</summary>
+        public string RuntimePlatform { get; set; } = Xamarin.Forms.Device.Android;
         public bool Night { get; set; }
         public bool Landscape { get; set; }
         public bool FingerprintHardware { get; set; } = true;
@@ -39,6 +41,7 @@ namespace quareTo.Launcher
             // A new process starts with no messaging subscribers (pages of an earlier device in this process keep theirs).
             typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             Phone.SdkInt = settings.SdkInt;
+            Phone.RuntimePlatform = settings.RuntimePlatform;
             Phone.Night = settings.Night;
             Phone.Rotation = settings.Landscape ? 1 : 0;
             Phone.FingerprintHardware = settings.FingerprintHardware;

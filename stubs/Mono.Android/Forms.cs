@@ -50,7 +50,7 @@ namespace Xamarin.Forms
 
     class AndroidPlatformServices : IPlatformServices
     {
-        public string RuntimePlatform => Device.Android;
+        public string RuntimePlatform => Phone.RuntimePlatform;
         public bool IsInvokeRequired => !Phone.IsMainThread;
         public OSAppTheme RequestedTheme => Phone.Night ? OSAppTheme.Dark : OSAppTheme.Light;
 

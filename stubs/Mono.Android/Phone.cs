@@ -22,6 +22,8 @@ namespace Android.Runtime
     {
         // Device settings, with plain defaults; the launcher and tests change them.
         public static int SdkInt = 29;
+        /// <summary>What Xamarin.Forms' Device.RuntimePlatform reports; only tests set another.</summary>
+        public static string RuntimePlatform = "Android";
         public static string Release = "10";
         public static bool Night;
         public static int Rotation;
