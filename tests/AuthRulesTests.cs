@@ -64,7 +64,7 @@ namespace quareTo.Tests
             await Assert.ThrowsAsync<SecurityTokenExpiredException>(() => Validate(Jwt(server, expires: DateTime.UtcNow.AddHours(-1))));
             Assert.False((await Validate(Jwt(server, expires: DateTime.UtcNow.AddMinutes(-1)))).IsValid);
             await Assert.ThrowsAsync<SecurityTokenInvalidIssuerException>(() => Validate(Jwt(server, "https://other.example/FPSTS")));
-            Assert.True((await Validate(Jwt(server, audience: "https://other.example/"))).IsValid);
+            await Assert.ThrowsAsync<SecurityTokenInvalidAudienceException>(() => Validate(Jwt(server, audience: "https://other.example/")));
             await Assert.ThrowsAsync<SecurityTokenInvalidAudienceException>(() => Validate(Jwt(server, audience: "https://other.example/"), TokenType.WebAuthJwtAccessToken));
         }
 

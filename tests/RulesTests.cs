@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using quareTo.Classes.Rest.DataTransferObjects;
 using quareTo.Classes.Util;
@@ -51,6 +53,9 @@ namespace quareTo.Tests
                 Load(P("NUM_OF_MOST_USED_SERVICES_TO_SHOW", "20.5"), P("POPUP_WIDTH_SCALE", "0,9"), P("POPUP_HEIGHT_SCALE", ""), P("2FA_AUTH_ENABLED", "y"));
                 Assert.Equal((15, 0.8, 0.36, false), (Constants.NUM_OF_MOST_USED_SERVICES_TO_SHOW, Constants.POPUP_WIDTH_SCALE,
                     Constants.POPUP_HEIGHT_SCALE, Constants.TWO_FACTOR_AUTH_ENABLED));
+                Load(P("2FA_AUTH_ENABLED", "Y"), P("SUPPORT_ASSISTANT_ENABLED", "Y"));
+                Assert.Equal(new[] { "APP_UPDATE_LINK", "SUPPORT_ASSISTANT_ENABLED", "TWO_FACTOR_AUTH_ENABLED" },
+                    Load(P("2FA_AUTH_ENABLED", null), P("SUPPORT_ASSISTANT_ENABLED", null), P("APP_UPDATE_LINK", "https://portal.example/later")));
             }
             finally
             {
@@ -95,6 +100,13 @@ namespace quareTo.Tests
                 Constants.APP_PUBLISH_DATE = "15.03.2024";
                 Assert.Matches("^[0-9A-F]{32}$", VersionCheckUtils.VersionCheck("1.2.3"));
                 Assert.Equal(64, VersionCheckUtils.VersionCheck("1.2.3.4.5.6.7.89").Length);
+                var check = VersionCheckUtils.VersionCheck("1.2.3");
+                Assert.Equal(check, VersionCheckUtils.VersionCheck("1.2.3"));
+                using (var aes = Aes.Create())
+                {
+                    aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes("15.03.2024"));
+                    Assert.Equal("1.2.3", Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromHexString(check), new byte[16])));
+                }
                 Constants.APP_PUBLISH_DATE = null;
                 Assert.Throws<ArgumentNullException>(() => VersionCheckUtils.VersionCheck("1.2.3"));
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using quareTo.Launcher;
 using quareTo.Views;
+using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Device = quareTo.Launcher.Device;
 using Xunit;
@@ -76,6 +77,7 @@ namespace quareTo.Tests
 
             Assert.Equal(new[] { "Certifikate_familjare.pdf", "dokument.pdf" }, device.Downloads.Select(Path.GetFileName));
             Assert.All(device.Downloads, d => Assert.Contains("Download", d));
+            Assert.Equal(Path.Combine("files", "Download", "Certifikate_familjare.pdf"), device.Downloads[0]);
             Assert.Contains("Formular aplikimi", File.ReadAllText(Path.Combine(Android.Runtime.Phone.DataFolder, device.Downloads[1])));
         }
 
@@ -147,6 +149,8 @@ namespace quareTo.Tests
             device.Tap("Asistenti virtual");
             var app = (App)device.Application;
             Assert.Contains("! granted android.permission.RECORD_AUDIO", device.Screen());
+            var settings = device.Run(() => ((WebViewRenderer)Platform.GetRenderer(((StackLayout)Top(device).FindByName("stackLayout")).Children.Single())).Control.Settings);
+            Assert.False(settings.AllowFileAccess || settings.AllowUniversalAccessFromFileURLs || settings.MixedContentMode == Android.Webkit.MixedContentHandling.AlwaysAllow);
             Assert.Equal(Web("Avatar.aspx?devicetoken=") + device.Run(() => app.AppViewModel.GetAccessToken()) + "&plarform=mobile", device.WebAddress);
 
             device.Open("al.solvavik.quareto://error?message=Asistenti+mungon");

@@ -37,14 +37,17 @@ namespace PelviLix.Encryption
 
         public void LoadRsaParameters(string rsaParameters)
         {
+            RSACryptoServiceProvider rsaServiceProvider = null;
             try
             {
-                var rsaServiceProvider = new RSACryptoServiceProvider();
+                rsaServiceProvider = new RSACryptoServiceProvider();
                 rsaServiceProvider.FromXmlString(rsaParameters);
+                RsaCps?.Dispose();
                 RsaCps = rsaServiceProvider;
             }
             catch (System.Exception ex)
             {
+                rsaServiceProvider?.Dispose();
                 throw new RsaException("902", ex.Message);
             }
         }

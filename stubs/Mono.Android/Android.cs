@@ -116,9 +116,10 @@ namespace Android.App
             public Request SetNotificationVisibility(DownloadVisibility visibility) => this;
             public Request SetVisibleInDownloadsUi(bool isVisible) => this;
 
+            /// <summary>The subpath is appended to the folder as Android does, even when it looks absolute.</summary>
             public Request SetDestinationInExternalFilesDir(Context context, string dirType, string subPath)
             {
-                Destination = Path.Combine(context.GetExternalFilesDir(dirType).AbsolutePath, subPath);
+                Destination = Path.Join(context.GetExternalFilesDir(dirType).AbsolutePath, subPath);
                 return this;
             }
 

@@ -62,7 +62,7 @@ namespace quareTo.Authentication
                         IssuerSigningKey = new X509SecurityKey(await GGCertificate.LiveAsync()),
                         AudienceValidator = (audiences, securityToken, validationParameters) =>
                         {
-                            return true;
+                            return audiences.Contains(AuthenticationService.AudienceUri);
                         },
                         ClockSkew = TimeSpan.FromMinutes(5)
                     };

@@ -32,10 +32,12 @@ namespace quareTo.Droid
             // This handler accepts a server certificate only when the platform reported no policy
             // errors.
             System.Net.ServicePointManager.ServerCertificateValidationCallback += (s, c, k, e) => { return e == System.Net.Security.SslPolicyErrors.None; };
+#if DEBUG
             if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 WebView.SetWebContentsDebuggingEnabled(true);
             }
+#endif
 
             // The crash handlers are installed before the Forms and plugin setup below, so
             // failures during that setup are already logged.

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace quareTo.ViewModels
@@ -31,6 +32,9 @@ namespace quareTo.ViewModels
         private Category _selectedServiceCategory;
         private Institution _selectedInstitution;
         private string _selectedEServiceTypeServices = null;
+        // Numbers the search refreshes; only the latest one started may set VisibleServices.
+        private int _refreshCount;
+        private readonly object _refreshLock = new object();
 
         public IEnumerable<Category> Categories
         {
@@ -46,7 +50,11 @@ namespace quareTo.ViewModels
         public Category SelectedServiceCategory
         {
             get => _selectedServiceCategory;
-            set => SetProperty(ref _selectedServiceCategory, value);
+            set
+            {
+                if (SetProperty(ref _selectedServiceCategory, value))
+                    OnPropertyChanged(nameof(IsServicesListSearchEnabled));
+            }
         }
         public Institution SelectedInstitution
         {
@@ -123,7 +131,9 @@ namespace quareTo.ViewModels
         public async Task RefreshSearchResultsAsync()
         {
             // The values are copied before the background task starts, so one pass filters with a
-            // consistent set even if the user changes a property while it runs.
+            // consistent set even if the user changes a property while it runs. They are copied
+            // after the refresh takes its number, so the latest refresh reads the latest values.
+            int refresh = Interlocked.Increment(ref _refreshCount);
             ServicesCatalogue servicesCatalogue = ServicesCatalogue;
             Category selectedCategory = _selectedServiceCategory;
             string searchText = _searchText;
@@ -140,7 +150,7 @@ namespace quareTo.ViewModels
                     // NUM_OF_MOST_USED_SERVICES_TO_SHOW before being re-sorted by name. Sorting by
                     // name first would pick the wrong set. Services with a score of zero are never
                     // shown.
-                    VisibleServices = (servicesCatalogue?.Services)
+                    lock (_refreshLock) if (refresh == _refreshCount) VisibleServices = (servicesCatalogue?.Services)
                         .DistinctServices()
                         ?.Where(s => s.ServiceUsageScore > 0)
                         ?.OrderByDescending(s => s.ServiceUsageScore)
@@ -167,8 +177,9 @@ namespace quareTo.ViewModels
                     filteredServices = filteredServices.FilterByEServiceType(selectedEServiceType);
                 }
 
-                // Falls back to an empty sequence so bound views never receive null here.
-                VisibleServices = filteredServices.DistinctServices() ?? Enumerable.Empty<Service>();
+                // Falls back to an empty sequence so bound views never receive null here. A refresh
+                // that a later one has overtaken leaves the list to it.
+                lock (_refreshLock) if (refresh == _refreshCount) VisibleServices = filteredServices.DistinctServices() ?? Enumerable.Empty<Service>();
             }).ConfigureAwait(false);
         }
     }

@@ -33,10 +33,11 @@ namespace quareTo.Views
         private async void Handle_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Filtering runs off the UI thread; ItemsSource is then set back on it after the
-            // await. Overlapping keystrokes each start their own task, and whichever finishes last
-            // sets the list.
+            // await. Overlapping keystrokes each start their own task, and only the task for the
+            // text still in the search bar sets the list.
             var filteredResult = await Task.Run(() =>  InstitutionsService.SortByOrderSeq(InstitutionsService.Filter(_dependentInstitutions, e.NewTextValue.FormatSearch())));
-            listView.ItemsSource = filteredResult;
+            if (e.NewTextValue == ((SearchBar)sender).Text)
+                listView.ItemsSource = filteredResult;
         }
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
         {

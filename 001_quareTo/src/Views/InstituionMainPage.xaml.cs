@@ -71,7 +71,9 @@ namespace quareTo.Views
                     InstitutionsService.Filter(_allInstitutions, e.NewTextValue.FormatSearch())
                 )
             );
-            listView.ItemsSource = results;
+            // A filter for text the user has since changed leaves the list to the later one.
+            if (e.NewTextValue == ((SearchBar)sender).Text)
+                listView.ItemsSource = results;
         }
 
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)

@@ -41,7 +41,9 @@ namespace quareTo.Views {
         private async void Handle_TextChanged(object sender, global::Xamarin.Forms.TextChangedEventArgs e) {
             // Filtering reads _news, which is still null until the first fetch completes.
             IEnumerable<quareTo.Classes.Rest.DataTransferObjects.News> filteredNews = await Task.Run(() => quareTo.Classes.Rest.NewsService.SortByOrderSeq(quareTo.Classes.Rest.NewsService.Filter(_news, e.NewTextValue.FormatSearch())));
-            listView.ItemsSource = filteredNews;
+            // A filter for text the user has since changed leaves the list to the later one.
+            if (e.NewTextValue == ((SearchBar)sender).Text)
+                listView.ItemsSource = filteredNews;
         }
         
         private async void Handle_ItemTapped(object sender, global::Xamarin.Forms.ItemTappedEventArgs e) {

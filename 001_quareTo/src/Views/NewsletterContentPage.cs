@@ -30,9 +30,9 @@ namespace quareTo.Views
 			if (!url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				e.Cancel = true;
-				// new Uri throws on a relative or malformed URL, and the navigation is already
-				// cancelled by then.
-				Device.OpenUri(new Uri(url));
+				// A relative or malformed URL is not opened; the navigation stays cancelled.
+				if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
+					Device.OpenUri(uri);
 			}
 		}
 		void Handle_Navigated(object sender, Xamarin.Forms.WebNavigatedEventArgs e)

@@ -29,7 +29,8 @@ namespace quareTo.Views
             _appViewModel = appViewModel;
 
             // The master-detail swipe gesture is turned off while this page is shown, and turned
-            // back on only in the accept and reject branches of WebView_Navigating.
+            // back on in the accept and reject branches of WebView_Navigating, or when back leaves
+            // the page.
             NavigationPage.SetHasNavigationBar(this, false);
 
             ((MasterDetailPage)(Application.Current.MainPage)).IsGestureEnabled = false;
@@ -95,7 +96,6 @@ namespace quareTo.Views
                 // calls authService.Logout().
                 _appViewModel.AuthenticationService.IsAuthenticated = true;
                 Logout();
-                await Navigation.PopAsync();
                 return;
             }
         }
@@ -119,6 +119,7 @@ namespace quareTo.Views
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
+            ((MasterDetailPage)(Application.Current.MainPage)).IsGestureEnabled = true;
             if (webView.CanGoBack)
             {
                 return false;

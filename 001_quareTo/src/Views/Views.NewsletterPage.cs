@@ -169,7 +169,9 @@ namespace quareTo.Views {
         private async void Handle_TextChanged(object sender, TextChangedEventArgs e) {
             var filteredNewsletter = await Task.Run(() =>
                 NewsletterService.SortByOrderSeq(NewsletterService.Filter(_newsletters, global::quareTo.Extensions.StringExtensions.FormatSearch(e.NewTextValue))));
-            listView.ItemsSource = filteredNewsletter;
+            // A filter for text the user has since changed leaves the list to the later one.
+            if (e.NewTextValue == ((global::Xamarin.Forms.SearchBar)sender).Text)
+                listView.ItemsSource = filteredNewsletter;
         }
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e) {
             // The spinner stays on until the content page is shown or the load fails. A null

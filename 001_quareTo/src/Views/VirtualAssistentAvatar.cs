@@ -230,8 +230,9 @@ namespace quareTo.Views
 				return;
 			}
 
-			// Turned off again in WebView_Navigated once the load finishes.
-			spinner.On();
+			// Turned off again in WebView_Navigated once the load finishes; a cancelled load stays off.
+			if (!e.Cancel)
+				spinner.On();
 		}
 
 		#endregion

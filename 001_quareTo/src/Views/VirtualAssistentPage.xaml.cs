@@ -194,7 +194,7 @@ namespace quareTo.Views {
                 string filename = (WebUtility.UrlDecode(nameValueCollection?.Get("filename"))?.Trim() ?? "dokument.pdf");
                 string mimeType = nameValueCollection?.Get("mimetype") ?? "application/pdf";
                 DependencyService.Get<quareTo.Extensions.IDownloadHandler>().Download(url, filename, mimeType);
-            } else {
+            } else if (!e.Cancel) {
                 // When everything is ok activate spinner animation
                 spinner.On();
             }

@@ -154,7 +154,7 @@ namespace quareTo.Classes.Util
                         // Only the exact, case-sensitive "Y" enables this. "y", "Yes" or "1" all
                         // turn it off, and a later parameter with another value overrides an
                         // earlier "Y".
-                        TWO_FACTOR_AUTH_ENABLED = s.Equals("Y");
+                        TWO_FACTOR_AUTH_ENABLED = s == "Y";
                         break;
                     case "TWO_FACTOR_AUTH_VALIDATION_PAGE":
                         TWO_FACTOR_AUTH_VALIDATION_PAGE = s;
@@ -331,7 +331,7 @@ namespace quareTo.Classes.Util
                         break;
                     case "SUPPORT_ASSISTANT_ENABLED":
                         // Same exact, case-sensitive "Y" rule as the two-factor flag.
-                        SUPPORT_ASSISTANT_ENABLED = s.Equals("Y");
+                        SUPPORT_ASSISTANT_ENABLED = s == "Y";
                         break;
                     case "SUPPORT_ASSISTANT_PAGE_URL":
                         SUPPORT_ASSISTANT_PAGE_URL = s;

@@ -26,6 +26,9 @@ namespace quareTo.Classes.Util
             {
                 aesCrypto.Key = GetPublishDate();
                 aesCrypto.Mode = CipherMode.CBC;
+                // A fixed all-zero IV: the result carries no IV, so the same version always gives
+                // the same text and the receiver can decrypt it with the key alone.
+                aesCrypto.IV = new byte[16];
 
                 using (MemoryStream memoryStream = new MemoryStream())
                 {

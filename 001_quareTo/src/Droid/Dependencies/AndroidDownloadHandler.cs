@@ -105,17 +105,14 @@ namespace quareTo.Droid.Dependencies
             // versions use the shared public Downloads folder.
             if ((int)Build.VERSION.SdkInt >= 23) // Marshmallow
             {
-                var destinationInExternalFilesDir = context.GetExternalFilesDir(Environment.DirectoryDownloads).AbsolutePath;
-                var filePath = Path.Combine(destinationInExternalFilesDir, fileName);
-
-                request.SetDestinationInExternalFilesDir(context, null, filePath);
+                request.SetDestinationInExternalFilesDir(context, Environment.DirectoryDownloads, fileName);
             }
             else
                 request.SetDestinationInExternalPublicDir(Environment.DirectoryDownloads, fileName);
 
             var downloadId = downloadManager.Enqueue(request);
             
-            var downloadStarted2 = context.Resources.GetString(2131623940);
+            var downloadStarted2 = context.Resources.GetString(Resource.String.DownloadStarted);
             Toast.MakeText(context, downloadStarted2, ToastLength.Long).Show();
         }
     }

@@ -29,9 +29,9 @@ namespace quareTo.Droid.Renderers
                 Control.Settings.JavaScriptEnabled = true;
                 Control.Settings.MediaPlaybackRequiresUserGesture = false;
                 Control.Settings.DomStorageEnabled = true;
-                Control.Settings.AllowFileAccess = true;
-                Control.Settings.AllowUniversalAccessFromFileURLs = true;
-                Control.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
+                Control.Settings.AllowFileAccess = false;
+                Control.Settings.AllowUniversalAccessFromFileURLs = false;
+                Control.Settings.MixedContentMode = MixedContentHandling.NeverAllow;
 
 
                 Control.SetWebChromeClient(new CustomWebChromeClient());
