@@ -75,8 +75,7 @@ namespace quareTo.Views {
             global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(spinnerView = new global::quareTo.Views.SpinnerView(), new global::System.Uri((("/Users/devuser/Projects/e-albania-app/quareTo/Views/NewsletterPage.xaml" + ";assembly=") + "quareTo.Droid"), global::System.UriKind.Relative), 9, 14);
             global::Xamarin.Forms.AbsoluteLayout absoluteLayout;
             global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(absoluteLayout = new global::Xamarin.Forms.AbsoluteLayout(), new global::System.Uri((("/Users/devuser/Projects/e-albania-app/quareTo/Views/NewsletterPage.xaml" + ";assembly=") + "quareTo.Droid"), global::System.UriKind.Relative), 4, 10);
-            global::quareTo.Views.NewsletterPage this_;
-            global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(this_ = this, new global::System.Uri((("/Users/devuser/Projects/e-albania-app/quareTo/Views/NewsletterPage.xaml" + ";assembly=") + "quareTo.Droid"), global::System.UriKind.Relative), 2, 2);
+            global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(this, new global::System.Uri((("/Users/devuser/Projects/e-albania-app/quareTo/Views/NewsletterPage.xaml" + ";assembly=") + "quareTo.Droid"), global::System.UriKind.Relative), 2, 2);
             global::Xamarin.Forms.Internals.INameScope nameScope;
             nameScope = global::Xamarin.Forms.Internals.NameScope.GetNameScope(this);
             if (nameScope == null) {
@@ -107,7 +106,7 @@ namespace quareTo.Views {
             global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider serviceProvider;
             serviceProvider = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
             serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget), new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(new object[] {
-                        this_}, global::Xamarin.Forms.VisualElement.BackgroundColorProperty, nameScope));
+                        this}, global::Xamarin.Forms.VisualElement.BackgroundColorProperty, nameScope));
             serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), serviceProvider.GetService(typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget)));
             global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver xmlNamespaceResolver;
             xmlNamespaceResolver = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
@@ -119,10 +118,10 @@ namespace quareTo.Views {
             serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(2, 60)));
             global::Xamarin.Forms.Internals.DynamicResource dynamicResource;
             dynamicResource = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.Internals.DynamicResource>)dynamicResourceExtension).ProvideValue(serviceProvider);
-            this_.SetDynamicResource(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, dynamicResource.Key);
-            this_.SetValue(global::Xamarin.Forms.Page.TitleProperty, "Ditari");
-            this_.SetValue(global::Xamarin.Forms.Page.IconProperty, new global::Xamarin.Forms.FileImageSourceConverter().ConvertFromInvariantString("ditari"));
-            this_.SetValue(global::Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
+            this.SetDynamicResource(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, dynamicResource.Key);
+            this.SetValue(global::Xamarin.Forms.Page.TitleProperty, "Ditari");
+            this.SetValue(global::Xamarin.Forms.Page.IconProperty, new global::Xamarin.Forms.FileImageSourceConverter().ConvertFromInvariantString("ditari"));
+            this.SetValue(global::Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
             absoluteLayout.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.FillAndExpand);
             absoluteLayout.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.FillAndExpand);
             absoluteLayout.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0, 0, 0, 0));
@@ -138,14 +137,14 @@ namespace quareTo.Views {
             searchBar.TextChanged += new global::System.EventHandler<global::Xamarin.Forms.TextChangedEventArgs>(this.Handle_TextChanged);
             searchBar.SetValue(global::Xamarin.Forms.SearchBar.PlaceholderProperty, "Kërko");
             searchBar.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 45d);
-            ((global::Xamarin.Forms.StackLayout)stackLayout).Children.Add(searchBar);
+            stackLayout.Children.Add(searchBar);
             listView.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0, 0, 0, 0));
             listView.SetValue(global::Xamarin.Forms.ListView.RowHeightProperty, 70);
             listView.ItemTapped += new global::System.EventHandler<global::Xamarin.Forms.ItemTappedEventArgs>(this.Handle_ItemTapped);
             listView.SetValue(global::Xamarin.Forms.ListView.SeparatorVisibilityProperty, global::Xamarin.Forms.SeparatorVisibility.Default);
-            ((global::Xamarin.Forms.StackLayout)stackLayout).Children.Add(listView);
-            ((global::Xamarin.Forms.AbsoluteLayout)absoluteLayout).Children.Add(stackLayout);
-            ((global::Xamarin.Forms.AbsoluteLayout)absoluteLayout).Children.Add(spinnerView);
+            stackLayout.Children.Add(listView);
+            absoluteLayout.Children.Add(stackLayout);
+            absoluteLayout.Children.Add(spinnerView);
             this.SetValue(global::Xamarin.Forms.ContentPage.ContentProperty, absoluteLayout);
         }
 
