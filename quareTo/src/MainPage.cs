@@ -120,9 +120,9 @@ namespace quareTo
         void _outerNavPage_Popped(object sender, NavigationEventArgs e)
         {
             // Pages removed by back navigation release their resources here.
-            if (e.Page is ICleanup vm)
+            if (e.Page is ICleanup cleanupable)
             {
-                vm.Cleanup();
+                cleanupable.Cleanup();
             }
         }
 
@@ -134,9 +134,9 @@ namespace quareTo
             // raise the Popped handler for each removed page.
             foreach (var page in pages)
             {
-                if (page is ICleanup vm)
+                if (page is ICleanup cleanupable)
                 {
-                    vm.Cleanup();
+                    cleanupable.Cleanup();
                 }
             }
 

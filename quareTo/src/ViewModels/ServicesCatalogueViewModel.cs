@@ -79,10 +79,10 @@ namespace quareTo.ViewModels
             VisibleServices = Enumerable.Empty<Service>();
 
             // This ensures that whenever any properties that are relevant to filtering change, they are refreshed.
-            PropertyChanged += new PropertyChangedEventHandler(PropertyChangedEventHandler);
+            PropertyChanged += new PropertyChangedEventHandler(Handle_PropertyChanged);
         }
 
-        private void PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
+        private void Handle_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // The refresh runs on a background task so that the property change handler
             // does not block the thread that raised it.

@@ -58,12 +58,12 @@ namespace quareTo.Views
             }
             // The login slide is always last. With showAllSlides set, the list is two images then
             // the login slide (3 items); otherwise it holds the login slide alone.
-            var li = new List<View>(1);
+            var slides = new List<View>(1);
             if (showAllSlides)
             {
                 // The -2 right margin here and the -2 left margin on the next image make the two
                 // images overlap slightly at their shared edge.
-                li.Add(new CachedImage() {
+                slides.Add(new CachedImage() {
                     Source = "IntroTwo",
                     Aspect = Aspect.Fill,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -71,7 +71,7 @@ namespace quareTo.Views
                     Margin = new Thickness(0,0,-2,0)
                 }
                 );
-                li.Add(new CachedImage()
+                slides.Add(new CachedImage()
                 {
                     Source = "IntroThree",
                     Aspect = Aspect.Fill,
@@ -81,14 +81,14 @@ namespace quareTo.Views
                 }
                 );
             }
-            li.Add(new Slides.LoginSlideView()
+            slides.Add(new Slides.LoginSlideView()
             {
                 Padding = new Thickness(0, 0, 0, 0),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand                
             }
             );
-            carousel.ItemsSource = li;
+            carousel.ItemsSource = slides;
         }
 
         /// <summary>

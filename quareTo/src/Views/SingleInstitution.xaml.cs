@@ -53,17 +53,17 @@ namespace quareTo.Views
             return base.OnBackButtonPressed();
         }
 
-        static string InstitutionToHtml(Institution _institution)
+        static string InstitutionToHtml(Institution institution)
         {
             var stringHtml = "<div style='font-family: Helvetica, Arial, sans-serif !important;'><div>";
-            var institutionName = _institution.InstitutionName;
-            var institutionLogoPath = _institution.InstitutionLogoPath;
-            var institutionDescription = _institution.InstitutionDescription;
-            var address = _institution.Address;
-            var city = _institution.CityName;
-            var url = _institution.WebsiteUrl;
-            var email = _institution.Email;
-            var tel = _institution.Tel;
+            var institutionName = institution.InstitutionName;
+            var institutionLogoPath = institution.InstitutionLogoPath;
+            var institutionDescription = institution.InstitutionDescription;
+            var address = institution.Address;
+            var city = institution.CityName;
+            var url = institution.WebsiteUrl;
+            var email = institution.Email;
+            var tel = institution.Tel;
 
             if (!string.IsNullOrWhiteSpace(institutionName))
             {

@@ -61,7 +61,7 @@ namespace quareTo.Views
 		static string NewsToHtml(News news)
         {
             // Two nested divs, closed together at the end.
-            var currentRowHTML = "<div style='font-family: Helvetica, Arial, sans-serif !important;'><div>";
+            var html = "<div style='font-family: Helvetica, Arial, sans-serif !important;'><div>";
             
             var title = news.NewsTitle;
             var image = news.ImageUrl;
@@ -70,26 +70,26 @@ namespace quareTo.Views
 
             if (!String.IsNullOrWhiteSpace(title))
             {
-                    currentRowHTML += $"<h3>{title}</h3>";
+                    html += $"<h3>{title}</h3>";
             }
 
             if (!String.IsNullOrWhiteSpace(image))
             {
-                currentRowHTML += $"<img src='{image}' style='width:100%; display: block; margin: 0; padding: 0;' />";
+                html += $"<img src='{image}' style='width:100%; display: block; margin: 0; padding: 0;' />";
             }
 
             if (!String.IsNullOrWhiteSpace(description))
             {
-                currentRowHTML += $"<h5>{description}</h5>";
+                html += $"<h5>{description}</h5>";
             }
 
             if (!String.IsNullOrWhiteSpace(content))
             {
-                currentRowHTML += $"{content}";
+                html += $"{content}";
             }
 
-            currentRowHTML += "</div></div>";
-            return currentRowHTML;
+            html += "</div></div>";
+            return html;
         }
     }
 }

@@ -31,17 +31,17 @@ namespace quareTo.Views
 
             // A half-transparent grey layer stretched over the whole area dims the content
             // underneath.
-            var container1 = new ContentView()
+            var backdrop = new ContentView()
             {
                 BackgroundColor = greyColor,
                 Opacity = 0.5,
                 Padding = new Thickness(0, 0, 0, 0),
                 Margin = new Thickness(0, 0, 0, 0),
             };
-            SetLayoutFlags(container1, AbsoluteLayoutFlags.All);
-            SetLayoutBounds(container1, new Rectangle(0, 0, 1, 1));
-            container1.SetBinding(IsVisibleProperty, new Binding(nameof(_status.IsLoading), BindingMode.OneWay));
-            container1.BindingContext = _status;
+            SetLayoutFlags(backdrop, AbsoluteLayoutFlags.All);
+            SetLayoutBounds(backdrop, new Rectangle(0, 0, 1, 1));
+            backdrop.SetBinding(IsVisibleProperty, new Binding(nameof(_status.IsLoading), BindingMode.OneWay));
+            backdrop.BindingContext = _status;
             var descriptionLabel = new Label()
             {
                 Text = "Ju lutemi prisni...",
@@ -85,7 +85,7 @@ namespace quareTo.Views
 
 
 
-            var container2 = new Frame
+            var card = new Frame
             {
                 CornerRadius = 12,
                 HasShadow = true,
@@ -96,17 +96,17 @@ namespace quareTo.Views
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 WidthRequest = 260,
             };
-            SetLayoutFlags(container2, AbsoluteLayoutFlags.All);
+            SetLayoutFlags(card, AbsoluteLayoutFlags.All);
             // Proportional bounds: the card is centred (0.5, 0.5) and takes 80% of the width and
             // 50% of the height. For example, on a 400x800 parent that gives 320x400.
-            SetLayoutBounds(container2, new Rectangle(0.5, 0.5, 0.8, 0.5));
-            container2.SetBinding(IsVisibleProperty, new Binding(nameof(_status.IsLoading), BindingMode.OneWay));
-            container2.BindingContext = _status;
+            SetLayoutBounds(card, new Rectangle(0.5, 0.5, 0.8, 0.5));
+            card.SetBinding(IsVisibleProperty, new Binding(nameof(_status.IsLoading), BindingMode.OneWay));
+            card.BindingContext = _status;
 
             // Children are drawn in order, so the backdrop goes in before the card and the card
             // sits on top of it.
-            Children.Add(container1);
-            Children.Add(container2);
+            Children.Add(backdrop);
+            Children.Add(card);
         }
         /// <summary>
         /// On and Off are idempotent. Repeating a call leaves IsLoading unchanged, and SetProperty

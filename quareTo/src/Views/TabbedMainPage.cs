@@ -26,7 +26,7 @@ namespace quareTo.Views
             // authentication service, not the page's own binding context.
             tbiProfile.BindingContext = appViewModel.AuthenticationService;
 
-            NavigationPage AsistentPage = new NavigationPage(new HomePage(_appViewModel))
+            NavigationPage HomeTabPage = new NavigationPage(new HomePage(_appViewModel))
             {
                 IconImageSource = "solvavik.png",
                 Title = "Kryesore",
@@ -34,7 +34,7 @@ namespace quareTo.Views
             // Only the navigation-wrapped tabs hook Popped, so pages that implement ICleanup get
             // Cleanup called when popped off a tab's stack. The support assistant tab is built but
             // never added to Children.
-            AsistentPage.Popped += NavigationPage_Popped;
+            HomeTabPage.Popped += NavigationPage_Popped;
             NavigationPage ServicesPage = new NavigationPage(new ServicesCatalog(_appViewModel))
             {
                 IconImageSource = "sherbime.png",
@@ -101,7 +101,7 @@ namespace quareTo.Views
             
             // Tab order follows the order of these Add calls; the first tab is the one shown when
             // the page opens.
-            this.Children.Add(AsistentPage);
+            this.Children.Add(HomeTabPage);
             this.Children.Add(ServicesPage);
             this.Children.Add(InstitucionetPage);
             this.Children.Add(NewsPage);

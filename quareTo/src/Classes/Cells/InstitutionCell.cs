@@ -28,7 +28,7 @@ namespace quareTo.Classes.Cells
                 Source = "arrow"
             };
 
-            var lVessel = new Label
+            var nameLabel = new Label
             {
                 FontSize = 16,
                 BackgroundColor = Color.Transparent,
@@ -37,9 +37,9 @@ namespace quareTo.Classes.Cells
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 FontFamily = DefaultLabelFontFamily
             };
-            lVessel.SetBinding(Label.TextProperty, new Binding("InstitutionName", BindingMode.OneWay,
+            nameLabel.SetBinding(Label.TextProperty, new Binding("InstitutionName", BindingMode.OneWay,
                 new TextShortener(100)));
-            lVessel.SetDynamicResource(Label.TextColorProperty, "ListItemTextColor");
+            nameLabel.SetDynamicResource(Label.TextColorProperty, "ListItemTextColor");
 
             View = new StackLayout
             {
@@ -49,7 +49,7 @@ namespace quareTo.Classes.Cells
                 BackgroundColor = Color.Transparent,
                 Margin = new Thickness(0, 0, 0, 0),
                 Padding = new Thickness(15, 0, 0, 0),
-                Children = { img, lVessel }
+                Children = { img, nameLabel }
             };
 
         }

@@ -32,7 +32,7 @@ namespace quareTo.Classes.Cells
                 Source = "arrow"
             };
 
-            var lVessel = new Label()
+            var titleLabel = new Label()
             {
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.Center,
@@ -40,8 +40,8 @@ namespace quareTo.Classes.Cells
                 FontSize = 16,
                 FontFamily = Constants.DefaultLabelFontFamily
             };
-            lVessel.SetBinding(Label.TextProperty, new Binding("NewsTitle", BindingMode.OneWay, new TextShortener(100)));
-            lVessel.SetDynamicResource(Label.TextColorProperty, "ListItemTextColor");
+            titleLabel.SetBinding(Label.TextProperty, new Binding("NewsTitle", BindingMode.OneWay, new TextShortener(100)));
+            titleLabel.SetDynamicResource(Label.TextColorProperty, "ListItemTextColor");
 
             View = new StackLayout
             {
@@ -49,7 +49,7 @@ namespace quareTo.Classes.Cells
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Start,
                 Padding = viewCellPadding,
-                Children = { img, lVessel }
+                Children = { img, titleLabel }
             };
 
         }

@@ -21,7 +21,7 @@ namespace quareTo.Classes.Cells
                 Source = "bullet_list"
             };
 
-            var lVessel = new Label
+            var nameLabel = new Label
             {
                 FontSize = 16,
                 BackgroundColor = Color.Transparent,
@@ -30,9 +30,9 @@ namespace quareTo.Classes.Cells
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 FontFamily = DefaultLabelFontFamily
             };
-            lVessel.SetBinding(Label.TextProperty, new Binding("NewsLetterName", BindingMode.OneWay,
+            nameLabel.SetBinding(Label.TextProperty, new Binding("NewsLetterName", BindingMode.OneWay,
                 new TextShortener(100)));
-            lVessel.SetDynamicResource(Label.TextColorProperty, "ListItemTextColor");
+            nameLabel.SetDynamicResource(Label.TextColorProperty, "ListItemTextColor");
 
             View = new StackLayout
             {
@@ -42,7 +42,7 @@ namespace quareTo.Classes.Cells
                 BackgroundColor = Color.Transparent,
                 Margin = new Thickness(0, 0, 0, 0),
                 Padding = new Thickness(15, 5, 10, 10),
-                Children = { img, lVessel }
+                Children = { img, nameLabel }
             };
         }
     }

@@ -137,10 +137,10 @@ namespace quareTo.Classes.Util
         {
             // A null settings object or null Parameters counts as an empty list, which leaves
             // every property unchanged.
-            var valueExtractors = settings?.Parameters ??Enumerable.Empty<Parameter>();
-            foreach (Parameter l in valueExtractors)
+            var parameters = settings?.Parameters ??Enumerable.Empty<Parameter>();
+            foreach (Parameter parameter in parameters)
             {
-                string s = l.ParameterValue;
+                string s = parameter.ParameterValue;
                 String attr1;
                 String attr2;
                 String attr5;
@@ -148,7 +148,7 @@ namespace quareTo.Classes.Util
                 // attr2 and attr5 from the same parameter, but only for page entries. Every
                 // parameter goes through all four switches, so a new page needs a case in each,
                 // spelled the same way.
-                switch (l.ParameterName)
+                switch (parameter.ParameterName)
                 {
                     case "2FA_AUTH_ENABLED":
                         // Only the exact, case-sensitive "Y" enables this. "y", "Yes" or "1" all
@@ -259,8 +259,8 @@ namespace quareTo.Classes.Util
                         // culture. " 20 " gives 20, and "-3" gives -3 because there is no range
                         // check. "20.5", "1,000" or an empty string fall back to 15.
                         NUM_OF_MOST_USED_SERVICES_TO_SHOW = int.TryParse(s, global::System.Globalization.NumberStyles.AllowLeadingWhite | global::System.Globalization.NumberStyles.AllowTrailingWhite | global::System.Globalization.NumberStyles.AllowLeadingSign, global::System.Globalization.CultureInfo.InvariantCulture,
-                            out int resulttmp)
-                            ? resulttmp
+                            out int count)
+                            ? count
                             : 15;
                         break;
                     case "APP_LATEST_VERSION":
@@ -306,16 +306,16 @@ namespace quareTo.Classes.Util
                         // 0.9. "0,9" fails and falls back to 0.8. No range is enforced, so values
                         // above 1 or below 0 pass through.
                         POPUP_WIDTH_SCALE = double.TryParse(s, global::System.Globalization.NumberStyles.AllowLeadingWhite | global::System.Globalization.NumberStyles.AllowTrailingWhite | global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture,
-                            out double resulttmpDouble)
-                            ? resulttmpDouble
+                            out double widthScale)
+                            ? widthScale
                             : 0.8;
                         break;
                     case "POPUP_HEIGHT_SCALE":
                         // Same parsing rules as the width scale. An unparsable value falls back to
                         // 0.36, which matches the property's initial value.
                         POPUP_HEIGHT_SCALE = double.TryParse(s, global::System.Globalization.NumberStyles.AllowLeadingWhite | global::System.Globalization.NumberStyles.AllowTrailingWhite | global::System.Globalization.NumberStyles.Float, global::System.Globalization.CultureInfo.InvariantCulture,
-                            out double resulttmp66)
-                            ? resulttmp66
+                            out double heightScale)
+                            ? heightScale
                             : 0.36;
                         break;
                     case "REGISTER_SUCCESS_TITLE":
@@ -357,9 +357,9 @@ namespace quareTo.Classes.Util
 
                 // attr1 is read for every parameter but stored only for the page names listed
                 // below; for any other name it is discarded.
-                attr1 = l.attr1;
+                attr1 = parameter.attr1;
 
-                switch (l.ParameterName)
+                switch (parameter.ParameterName)
                 {
                     case "MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE":
                         MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR1 = attr1;
@@ -397,8 +397,8 @@ namespace quareTo.Classes.Util
                     default:
                         break;
                 }
-                attr2 = l.attr2;
-                switch (l.ParameterName)
+                attr2 = parameter.attr2;
+                switch (parameter.ParameterName)
                 {
                     case "MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE":
                         MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR2 = attr2;
@@ -436,8 +436,8 @@ namespace quareTo.Classes.Util
                     default:
                         break;
                 }
-                attr5 = l.attr5;
-                switch (l.ParameterName)
+                attr5 = parameter.attr5;
+                switch (parameter.ParameterName)
                 {
                     case "MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE":
                         MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR5 = attr5;

@@ -24,7 +24,7 @@ namespace quareTo.Classes.Util
         {
             using (AesCryptoServiceProvider aesCrypto = new AesCryptoServiceProvider())
             {
-                aesCrypto.Key = GetPublishDate();
+                aesCrypto.Key = GetKeyFromPublishDate();
                 aesCrypto.Mode = CipherMode.CBC;
                 // A fixed all-zero IV: the result carries no IV, so the same version always gives
                 // the same text and the receiver can decrypt it with the key alone.
@@ -46,7 +46,7 @@ namespace quareTo.Classes.Util
         }
     
 
-        private static byte[] GetPublishDate()
+        private static byte[] GetKeyFromPublishDate()
         {
             using (SHA256 sha256 = SHA256.Create())
             {

@@ -17,8 +17,8 @@ namespace quareTo.Droid.Dependencies
         /// </summary>
         public DeviceOrientations GetOrientation()
         {
-            var WindowService = Application.Context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
-            var rotation = WindowService.DefaultDisplay.Rotation;
+            var windowManager = Application.Context.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
+            var rotation = windowManager.DefaultDisplay.Rotation;
             bool isLandscape = rotation == SurfaceOrientation.Rotation90 || rotation == SurfaceOrientation.Rotation270;
 
             if (!isLandscape)

@@ -19,7 +19,7 @@ namespace quareTo.Classes.Rest.GGAuthAPI
         public static readonly string BASE_URL = (Environment.GetEnvironmentVariable("QUARETO_SERVER") ?? "https://portal.example") + "/GGAuthAPI/api/Authenticate";
 
         private static readonly int HTTP_CLIENT_BUFFER_SIZE = 1024 * 1024 * 2; // 2 MBs
-        private static readonly TimeSpan HTTP_CLIENT_TIMEOUT_SECONDS = TimeSpan.FromSeconds(60);
+        private static readonly TimeSpan HTTP_CLIENT_TIMEOUT = TimeSpan.FromSeconds(60);
 
         private static T ThrowIfUnsuccessful<T>(T response) where T : GGAuthGenericResponse
         {
@@ -36,14 +36,14 @@ namespace quareTo.Classes.Rest.GGAuthAPI
             return response;
         }
 
-        public static async Task<AuthenticationResponse> Authenticate(string username, string passwordRsa, string encryptedAesKey, string encryptedAesInitVector)
+        public static async Task<AuthenticationResponse> Authenticate(string username, string encryptedPassword, string encryptedAesKey, string encryptedAesInitVector)
         {
             string url = BASE_URL + "/Authenticate";
 
             AuthenticationRequest req = new AuthenticationRequest
             {
                 Username = username,
-                Password = passwordRsa,
+                Password = encryptedPassword,
                 EncryptedAesKey = encryptedAesKey,
                 EncryptedAesInitVector = encryptedAesInitVector,
                 IsOTPVerification = Constants.TWO_FACTOR_AUTH_ENABLED
@@ -160,7 +160,7 @@ namespace quareTo.Classes.Rest.GGAuthAPI
                     CheckCertificateRevocationList = false,
                     AllowAutoRedirect = true
                 });
-                httpClient.Timeout = HTTP_CLIENT_TIMEOUT_SECONDS;
+                httpClient.Timeout = HTTP_CLIENT_TIMEOUT;
                 httpClient.MaxResponseContentBufferSize = HTTP_CLIENT_BUFFER_SIZE;
                 return httpClient;
             }
