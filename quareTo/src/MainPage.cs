@@ -56,10 +56,7 @@ namespace quareTo
 
         public string GetTwoFAPage(string accessToken, string expires)
         {
-            string loginPage = Constants.TWO_FACTOR_AUTH_VALIDATION_PAGE;
-            var page =
-                loginPage + "?expires=" + expires + "&access_token=" + accessToken;
-            return page;
+            return Constants.TWO_FACTOR_AUTH_VALIDATION_PAGE + "?expires=" + expires + "&access_token=" + accessToken;
         }
 
         protected override async void OnAppearing()

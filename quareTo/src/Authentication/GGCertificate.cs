@@ -37,8 +37,7 @@ namespace quareTo.Authentication
                     var nodes = xDoc.GetElementsByTagName("X509Certificate");
                     var encodedCert = nodes[0].InnerText;
                     var cert = Convert.FromBase64String(encodedCert);
-                    var certificate = new X509Certificate2(cert);
-                    return certificate;
+                    return new X509Certificate2(cert);
                 });
             }
         }

@@ -113,7 +113,6 @@ namespace quareTo.Views
 		void WebView_Navigated (object sender, WebNavigatedEventArgs e)
 		{
 			var webNavigationResult = e.Result;
-			var url = e.Url;
 
 			// Any failed load, including a redirect the web view cannot finish, closes the page
 			// and shows a generic apology.

@@ -110,7 +110,6 @@ namespace quareTo.Views
         private void WebView_Navigated(object sender, WebNavigatedEventArgs e)
         {
             var loadStatus = e.Result;
-            var url = e.Url;
 
             if (loadStatus != WebNavigationResult.Success)
             {

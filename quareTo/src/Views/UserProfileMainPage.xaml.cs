@@ -54,8 +54,7 @@ namespace quareTo.Views {
         async void UpdateButton_Clicked(object sender, EventArgs e)  
         {  
             // The constant tells UpdateUserProfile which page it is being opened as.
-            var bio = new UpdateUserProfile(_appViewModel, Constants.CHANGE_USER_PROFILE_PAGE);
-            await Navigation.PushAsync(bio);  
+            await Navigation.PushAsync(new UpdateUserProfile(_appViewModel, Constants.CHANGE_USER_PROFILE_PAGE));  
         }
 
         public class UserItems {

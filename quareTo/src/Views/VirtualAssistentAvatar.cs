@@ -70,7 +70,6 @@ namespace quareTo.Views
 		void WebView_Navigated(object sender, WebNavigatedEventArgs e)
 		{
 			var result = e.Result;
-			var url = e.Url;
 
 			// Runs for every completed navigation, so a signed-out user gets a login page after
 			// each load. Android routes it through the "Navigation" message, iOS pushes directly.
@@ -177,9 +176,7 @@ namespace quareTo.Views
 
 			// The token is appended unencoded, so it must not contain characters such as '&' or
 			// '#'.
-			var finalUrl = url + "?devicetoken=" + devicetoken + "&plarform=mobile";
-
-			return finalUrl;
+			return url + "?devicetoken=" + devicetoken + "&plarform=mobile";
 		}
 
 		private void BackendErrorHandler(WebView w, string errorMessage)

@@ -57,7 +57,6 @@ namespace quareTo.Views {
             webView.Navigated += WebView_Navigated;
 
             webView.Subscribe<string>("OnPageStarted", (wv, url) => {
-                var app = webView;
             });
 
             // The URL is computed each time a view is created, from the app version check.
@@ -103,7 +102,6 @@ namespace quareTo.Views {
 
         void WebView_Navigated(object sender, WebNavigatedEventArgs e) {
             var result = e.Result;
-            string url = e.Url;
 
             // When nobody is signed in, the login page is shown: on Android through a "Navigation"
             // message, on iOS by pushing it directly.
@@ -150,9 +148,7 @@ namespace quareTo.Views {
         }
 
         public string AppVersion() {
-            string url = _appViewModel.GetAssistentPageUrl(VersionCheckUtils.VersionCheck(Constants.APP_VERSION_NUMBER));
-
-            return url;
+            return _appViewModel.GetAssistentPageUrl(VersionCheckUtils.VersionCheck(Constants.APP_VERSION_NUMBER));
         }
 
         /// <summary>

@@ -141,9 +141,6 @@ namespace quareTo.Classes.Util
             foreach (Parameter parameter in parameters)
             {
                 string s = parameter.ParameterValue;
-                String attr1;
-                String attr2;
-                String attr5;
                 // This first switch sets the main value. The three switches below then take attr1,
                 // attr2 and attr5 from the same parameter, but only for page entries. Every
                 // parameter goes through all four switches, so a new page needs a case in each,
@@ -355,122 +352,118 @@ namespace quareTo.Classes.Util
                         break;
                 }
 
-                // attr1 is read for every parameter but stored only for the page names listed
-                // below; for any other name it is discarded.
-                attr1 = parameter.attr1;
-
+                // attr1 is stored only for the page names listed below; for any other name it is
+                // discarded.
                 switch (parameter.ParameterName)
                 {
                     case "MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE":
-                        MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR1 = attr1;
+                        MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_REGISTER_BUSSINESS_PAGE":
-                        MY_SPACE_REGISTER_BUSSINESS_PAGE_ATTR1 = attr1;
+                        MY_SPACE_REGISTER_BUSSINESS_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_MY_MESSAGES_PAGE":
-                        MY_SPACE_MY_MESSAGES_PAGE_ATTR1 = attr1;
+                        MY_SPACE_MY_MESSAGES_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_APPLICATION_LIST_PAGE":
-                        MY_APPLICATION_LIST_PAGE_ATTR1 = attr1;
+                        MY_APPLICATION_LIST_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_HELP_PAGE":
-                        MY_SPACE_HELP_PAGE_ATTR1 = attr1;
+                        MY_SPACE_HELP_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_OSHEE_PAYMENTS_PAGE":
-                        MY_SPACE_OSHEE_PAYMENTS_PAGE_ATTR1 = attr1;
+                        MY_SPACE_OSHEE_PAYMENTS_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_PAYMENTS_PAGE":
-                        MY_SPACE_PAYMENTS_PAGE_ATTR1 = attr1;
+                        MY_SPACE_PAYMENTS_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_MYDOCUMENTS_PAGE":
-                        MY_SPACE_MYDOCUMENTS_PAGE_ATTR1 = attr1;
+                        MY_SPACE_MYDOCUMENTS_PAGE_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_SPARE_1":
-                        MY_SPACE_SPARE_1_ATTR1 = attr1;
+                        MY_SPACE_SPARE_1_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_SPARE_2":
-                        MY_SPACE_SPARE_2_ATTR1 = attr1;
+                        MY_SPACE_SPARE_2_ATTR1 = parameter.attr1;
                         break;
                     case "MY_SPACE_SPARE_3":
-                        MY_SPACE_SPARE_3_ATTR1 = attr1;
+                        MY_SPACE_SPARE_3_ATTR1 = parameter.attr1;
                         break;
                     default:
                         break;
                 }
-                attr2 = parameter.attr2;
                 switch (parameter.ParameterName)
                 {
                     case "MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE":
-                        MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR2 = attr2;
+                        MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_REGISTER_BUSSINESS_PAGE":
-                        MY_SPACE_REGISTER_BUSSINESS_PAGE_ATTR2 = attr2;
+                        MY_SPACE_REGISTER_BUSSINESS_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_MY_MESSAGES_PAGE":
-                        MY_SPACE_MY_MESSAGES_PAGE_ATTR2 = attr2;
+                        MY_SPACE_MY_MESSAGES_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_APPLICATION_LIST_PAGE":
-                        MY_APPLICATION_LIST_PAGE_ATTR2 = attr2;
+                        MY_APPLICATION_LIST_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_HELP_PAGE":
-                        MY_SPACE_HELP_PAGE_ATTR2 = attr2;
+                        MY_SPACE_HELP_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_OSHEE_PAYMENTS_PAGE":
-                        MY_SPACE_OSHEE_PAYMENTS_PAGE_ATTR2 = attr2;
+                        MY_SPACE_OSHEE_PAYMENTS_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_PAYMENTS_PAGE":
-                        MY_SPACE_PAYMENTS_PAGE_ATTR2 = attr2;
+                        MY_SPACE_PAYMENTS_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_MYDOCUMENTS_PAGE":
-                        MY_SPACE_MYDOCUMENTS_PAGE_ATTR2 = attr2;
+                        MY_SPACE_MYDOCUMENTS_PAGE_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_SPARE_1":
-                        MY_SPACE_SPARE_1_ATTR2 = attr2;
+                        MY_SPACE_SPARE_1_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_SPARE_2":
-                        MY_SPACE_SPARE_2_ATTR2 = attr2;
+                        MY_SPACE_SPARE_2_ATTR2 = parameter.attr2;
                         break;
                     case "MY_SPACE_SPARE_3":
-                        MY_SPACE_SPARE_3_ATTR2 = attr2;
+                        MY_SPACE_SPARE_3_ATTR2 = parameter.attr2;
                         break;
                     default:
                         break;
                 }
-                attr5 = parameter.attr5;
                 switch (parameter.ParameterName)
                 {
                     case "MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE":
-                        MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR5 = attr5;
+                        MY_SPACE_CHANGE_PERSONAL_DETAIL_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_REGISTER_BUSSINESS_PAGE":
-                        MY_SPACE_REGISTER_BUSSINESS_PAGE_ATTR5 = attr5;
+                        MY_SPACE_REGISTER_BUSSINESS_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_MY_MESSAGES_PAGE":
-                        MY_SPACE_MY_MESSAGES_PAGE_ATTR5 = attr5;
+                        MY_SPACE_MY_MESSAGES_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_APPLICATION_LIST_PAGE":
-                        MY_APPLICATION_LIST_PAGE_ATTR5 = attr5;
+                        MY_APPLICATION_LIST_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_HELP_PAGE":
-                        MY_SPACE_HELP_PAGE_ATTR5 = attr5;
+                        MY_SPACE_HELP_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_OSHEE_PAYMENTS_PAGE":
-                        MY_SPACE_OSHEE_PAYMENTS_PAGE_ATTR5 = attr5;
+                        MY_SPACE_OSHEE_PAYMENTS_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_PAYMENTS_PAGE":
-                        MY_SPACE_PAYMENTS_PAGE_ATTR5 = attr5;
+                        MY_SPACE_PAYMENTS_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_MYDOCUMENTS_PAGE":
-                        MY_SPACE_MYDOCUMENTS_PAGE_ATTR5 = attr5;
+                        MY_SPACE_MYDOCUMENTS_PAGE_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_SPARE_1":
-                        MY_SPACE_SPARE_1_ATTR5 = attr5;
+                        MY_SPACE_SPARE_1_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_SPARE_2":
-                        MY_SPACE_SPARE_2_ATTR5 = attr5;
+                        MY_SPACE_SPARE_2_ATTR5 = parameter.attr5;
                         break;
                     case "MY_SPACE_SPARE_3":
-                        MY_SPACE_SPARE_3_ATTR5 = attr5;
+                        MY_SPACE_SPARE_3_ATTR5 = parameter.attr5;
                         break;
                     default:
                         break;

@@ -14,9 +14,7 @@ namespace quareTo.Classes.Util
         /// </summary>
         public static string VersionCheck(string version)
         {
-            byte[] encodedPackageVersion= EncodedAppVersion(version);
-            string encodedHashValue = ConvertToHex(encodedPackageVersion);
-            return encodedHashValue;
+            return ConvertToHex(EncodedAppVersion(version));
         }
 
 

@@ -112,8 +112,7 @@ namespace quareTo.Droid.Dependencies
 
             var downloadId = downloadManager.Enqueue(request);
             
-            var downloadStarted2 = context.Resources.GetString(Resource.String.DownloadStarted);
-            Toast.MakeText(context, downloadStarted2, ToastLength.Long).Show();
+            Toast.MakeText(context, context.Resources.GetString(Resource.String.DownloadStarted), ToastLength.Long).Show();
         }
     }
 }

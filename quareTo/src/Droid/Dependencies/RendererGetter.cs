@@ -9,13 +9,11 @@ namespace quareTo.Droid.Dependencies
     public class RendererGetter : IRendererGetter
     {
         /// <summary>
-        /// Returns null when the element's renderer is not an IVisualElementRenderer.
+        /// Returns null when the element has no renderer.
         /// </summary>
         object IRendererGetter.GetRenderer(VisualElement element)
         {
-            var renderer = Platform.GetRenderer(element) as IVisualElementRenderer;
-
-            return renderer;
+            return Platform.GetRenderer(element);
         }
     }
 }
