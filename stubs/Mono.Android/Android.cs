@@ -273,7 +273,7 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     [Flags]
-    public enum UiMode { TypeNormal = 1, NightNo = 16, NightYes = 32, MaskNight = 48, NightMask = 48 }
+    public enum UiMode { TypeNormal = 1, NightNo = 16, NightYes = 32, NightMask = 48 }
 
     public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
 
@@ -344,7 +344,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
+    public enum BuildVersionCodes { JellyBean = 16, Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
 
     public static class Build
     {

@@ -96,7 +96,7 @@ namespace quareTo.Droid
         {
             if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Q && app != null)
             {
-                var themeSetting = uiMode & Android.Content.Res.UiMode.MaskNight;
+                var themeSetting = uiMode & Android.Content.Res.UiMode.NightMask;
                 if (themeSetting == Android.Content.Res.UiMode.NightYes)
                 {
                     if (App.AppTheme != "dark")

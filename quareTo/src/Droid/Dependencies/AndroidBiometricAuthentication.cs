@@ -145,7 +145,7 @@ namespace quareTo.Droid.Dependencies
                 {
                     return false;
                 }
-                else if ((int)global::Android.OS.Build.VERSION.SdkInt < 23)
+                else if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.M)
                 {
                     // Below API 23 the compat manager is used, because the framework
                     // FingerprintManager exists only from API 23.

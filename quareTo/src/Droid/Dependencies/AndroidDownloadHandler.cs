@@ -42,7 +42,7 @@ namespace quareTo.Droid.Dependencies
              
             // Before KitKat the file is fetched directly and then registered with DownloadManager,
             // instead of letting DownloadManager fetch it.
-            if ((int)Build.VERSION.SdkInt < 19) // 19 = Kitkat
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
             {
                 var downloadStarted = context.Resources.GetString(Resource.String.DownloadStarted);
                 
@@ -98,12 +98,12 @@ namespace quareTo.Droid.Dependencies
             request.SetNotificationVisibility(DownloadVisibility.VisibleNotifyCompleted);
             request.SetVisibleInDownloadsUi(true);
 
-            if ((int)Build.VERSION.SdkInt >= 16) // JellyBean
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                 request.SetAllowedOverMetered(true);
 
             // From Marshmallow on, the file goes to this app's external files folder. Older
             // versions use the shared public Downloads folder.
-            if ((int)Build.VERSION.SdkInt >= 23) // Marshmallow
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 request.SetDestinationInExternalFilesDir(context, Environment.DirectoryDownloads, fileName);
             }

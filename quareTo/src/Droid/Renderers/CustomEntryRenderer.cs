@@ -18,7 +18,7 @@ namespace quareTo.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            if (Control != null && e.NewElement != null && (int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Control != null && e.NewElement != null && Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 SetBackgroundTint();
             }

@@ -29,7 +29,7 @@ namespace quareTo.Droid.Renderers
 
         private void ChangeUiMode(Android.Content.Res.UiMode uiMode)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
             {
                 var isDark = (uiMode & Android.Content.Res.UiMode.NightMask) == Android.Content.Res.UiMode.NightYes;
 
